@@ -53,8 +53,8 @@ public class Map {
 				}
 			}
 			if (floor.Coin != Floor.CoinState.NONE) {
-				// Big coins start at index 20 and grow more likely the further along; index here
-				// is the requested target, not each floor being built.
+				// Big coins start at index 20 and grow more likely the further along; index is the
+				// place of the floor being built, counted after the padding.
 				if (index < 20) {
 					floor.BigCoin = false;
 				} else if (index < 40) {
@@ -84,7 +84,7 @@ public class Map {
 			// Floors are made in order up to the asked index, since each one depends on the one
 			// before.
 			for (int i = _floors.Count; i <= index; i ++) {
-				_floors.Add (CreateRandomFloor (_floors [i - 1], index));
+				_floors.Add (CreateRandomFloor (_floors [i - 1], i));
 			}
 			return _floors [index];
 		}

@@ -82,15 +82,17 @@ public class JobTests : SceneTest {
 	public void CoinsOnAndAboveBlocksAreTaken() {
 		Play ();
 		int expected = 0;
-		for (int hop = 0; hop < 16; hop++) {
+		string taken = "";
+		while (scene.ball.floorIndex < 70) {
 			int floor = scene.ball.floorIndex;
 			char next = scene.FloorChar (floor + 1), after = scene.FloorChar (floor + 2);
 			bool over = "_^A".Contains (next);
+			taken += over ? next.ToString () + after : next.ToString ();
 			expected += over ? Value (next, "^A") + Value (after, "oO") : Value (next, "oO");
 			Hop (over);
 		}
 		scene.Run (1f);
-		Assert.True (expected > 0);
+		Assert.True (taken.Contains ('o') && taken.Contains ('^') && (taken.Contains ('O') || taken.Contains ('A')), taken);
 		Assert.Equal (expected.ToString (), Text ("Coins"));
 		Assert.Equal (expected, scene.runtime.userData.CoinCount);
 	}

@@ -9,8 +9,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from a fresh engine, an empty save folder, a fixed seed and a reachable ad
-/// network, and reads what the game writes (sounds, ads) from standard output.
+/// Each test starts from a fresh engine, an empty save folder, a fixed seed, a reachable ad network
+/// and no music playing, and reads what the game writes (sounds, ads) from standard output.
 /// </summary>
 public abstract class SceneTest : IDisposable {
 	static readonly TextWriter stdout = Console.Out;
@@ -20,8 +20,9 @@ public abstract class SceneTest : IDisposable {
 	protected SceneTest() {
 		Engine.Reset ();
 		Application.persistentDataPath = Directory.CreateTempSubdirectory ().FullName;
-		UnityEngine.Random.InitState (3);
+		UnityEngine.Random.InitState (4);
 		MobileAds.NetworkReachable = true;
+		SoundManager.Instance.stopMusic ();
 		Console.SetOut (output);
 	}
 

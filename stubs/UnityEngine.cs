@@ -410,7 +410,16 @@ namespace UnityEngine {
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static Object Load(string path) => Load(path, typeof(Object));
 
+		static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
+
+		/// <summary>An asset is read once; later loads give the same object.</summary>
 		static Object Load(string path, Type type) {
+			if (!loaded.TryGetValue((path, type), out Object asset) || !asset)
+				loaded[(path, type)] = asset = Read(path, type);
+			return asset;
+		}
+
+		static Object Read(string path, Type type) {
 			string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path));
 			string[] files = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*") : new string[0];
 			if (files.Length == 0)

@@ -138,7 +138,7 @@ public class Scene {
 
 	/// <summary>Clicks the active button of that name; false when there is none.</summary>
 	public bool Click(string name) {
-		Button button = Active (root.transform).Select (t => t.GetComponent<Button> ()).FirstOrDefault (b => b != null && b.name == name);
+		Button button = Active<Button> (root.transform).FirstOrDefault (b => b.name == name);
 		if (button == null)
 			return false;
 		button.onClick.Invoke ();
@@ -164,12 +164,14 @@ public class Scene {
 		return error;
 	}
 
-	static IEnumerable<Transform> Active(Transform t) {
+	/// <summary>The components of that type on the active objects from t down.</summary>
+	static IEnumerable<T> Active<T>(Transform t) where T : Component {
 		if (!t.gameObject.activeSelf)
 			yield break;
-		yield return t;
+		if (t.GetComponent<T> () != null)
+			yield return t.GetComponent<T> ();
 		foreach (Transform child in t)
-			foreach (Transform found in Active (child))
+			foreach (T found in Active<T> (child))
 				yield return found;
 	}
 
@@ -178,10 +180,10 @@ public class Scene {
 		StringBuilder sb = new StringBuilder ();
 		sb.Append (dialog.titleRoot.activeInHierarchy ? "[title] " : "").Append (panel.gameObject.activeInHierarchy ? "[game over] " : "");
 		sb.Append ("labels:");
-		foreach (Text label in Active (root.transform).Select (t => t.GetComponent<Text> ()).Where (l => l != null))
+		foreach (Text label in Active<Text> (root.transform))
 			sb.Append (" ").Append (label.name).Append (" \"").Append (label.text).Append ("\"");
 		sb.Append ("\nbuttons:");
-		foreach (Button button in Active (root.transform).Select (t => t.GetComponent<Button> ()).Where (b => b != null)) {
+		foreach (Button button in Active<Button> (root.transform)) {
 			Sprite icon = button.GetComponent<Image> ().sprite;
 			sb.Append (" ").Append (button.name).Append (icon ? "(" + icon.name + ")" : "");
 		}
@@ -197,7 +199,7 @@ public class Scene {
 
 	/// <summary>The floor as the screen shows it, by the legend.</summary>
 	public char FloorChar(int index) {
-		BlockView block = Active (map.blockRoot.transform).Select (t => t.GetComponent<BlockView> ()).FirstOrDefault (b => b != null && b.FloorIndex == index);
+		BlockView block = Active<BlockView> (map.blockRoot.transform).FirstOrDefault (b => b.FloorIndex == index);
 		if (block == null)
 			return '_';
 		if (block.fallState != BlockView.FallState.NONE)

@@ -16,7 +16,7 @@ namespace GoogleMobileAds.Api {
 			initCompleteAction(new InitializationStatus());
 		}
 
-		internal static LoadAdError LoadError() => !initialized ? new LoadAdError("not initialized") : NetworkReachable ? null : new LoadAdError("network unreachable");
+		internal static LoadAdError LoadError() => initialized && NetworkReachable ? null : new LoadAdError();
 	}
 
 	public class InitializationStatus { }
@@ -28,15 +28,8 @@ namespace GoogleMobileAds.Api {
 		public static readonly AdSize Banner = new AdSize();
 	}
 
-	public class AdError {
-		readonly string message;
-		internal AdError(string message) { this.message = message; }
-		public string GetMessage() => message;
-	}
-
-	public class LoadAdError : AdError {
-		internal LoadAdError(string message) : base(message) { }
-	}
+	public class AdError { }
+	public class LoadAdError : AdError { }
 
 	/// <summary>Shows itself as soon as it has loaded.</summary>
 	public class BannerView {
@@ -65,7 +58,7 @@ namespace GoogleMobileAds.Api {
 
 		protected void Show(string kind, Action onWatched) {
 			if (shown || !MobileAds.NetworkReachable) {
-				OnAdFullScreenContentFailed?.Invoke(new AdError(shown ? "already shown" : "network unreachable"));
+				OnAdFullScreenContentFailed?.Invoke(new AdError());
 				return;
 			}
 			shown = true;
@@ -89,14 +82,11 @@ namespace GoogleMobileAds.Api {
 public static class MaxSdk {
 	static string s_sdkKey;
 
-	public static bool IsInitialized { get; private set; }
-
 	public static void SetSdkKey(string sdkKey) => s_sdkKey = sdkKey;
 
 	public static void InitializeSdk() {
 		if (string.IsNullOrEmpty(s_sdkKey))
 			throw new InvalidOperationException("AppLovin SDK key is not set");
-		IsInitialized = true;
 		Console.WriteLine("ad: AppLovin started");
 	}
 }

@@ -326,13 +326,8 @@ namespace UnityEngine {
 	}
 
 	public static class Screen {
-		public static int width { get; private set; } = 320;
-		public static int height { get; private set; } = 568;
-
-		public static void SetResolution(int width, int height, bool fullscreen) {
-			Screen.width = width;
-			Screen.height = height;
-		}
+		public static int width => 320;
+		public static int height => 568;
 	}
 
 	public static class Input {
@@ -371,7 +366,6 @@ namespace UnityEngine {
 	}
 
 	public static class Debug {
-		public static void Log(object message) => Console.Error.WriteLine(message);
 		public static void LogWarning(object message) => Console.Error.WriteLine("warning: " + message);
 		public static void LogError(object message) => Console.Error.WriteLine("error: " + message);
 		public static void DebugBreak() { }

@@ -219,7 +219,7 @@ public class BlockView : MonoBehaviour {
         s.Append(img.transform.DOLocalMoveX(2, 0.05f));
         s.Append(img.transform.DOLocalMoveX(-2, 0.05f));
         s.Append(img.transform.DOLocalMoveX(2, 0.07f));
-        s.Append(img.transform.DOLocalMoveX(2, 0.07f));
+        s.Append(img.transform.DOLocalMoveX(-2, 0.07f));
         s.Append(img.transform.DOLocalMoveX(0, 0.03f));
         // FALL is set before the drop begins, not when it ends.
         s.AppendCallback(delegate() {

@@ -134,8 +134,11 @@ public class GameUtils
 		if ( U < 0 )
 			return false;
 
-		// Takes the nearer root, which may be negative when the origin is inside or past the
-		// sphere.
+		// A sphere wholly behind the origin is no hit.
+		if (-B + Mathf.Sqrt(U) < 0)
+			return false;
+
+		// Takes the nearer root, which may be negative when the origin is inside the sphere.
 		float t = (-B - (Mathf.Sqrt(U))) / (2*A);
 		vInter = ray.origin + ray.direction * t;
 		return true;
@@ -182,11 +185,14 @@ public class GameUtils
 
 		int startPos = 0;
 		while (true) {
-			// Only lines ending in '\n' are passed on; any text after the last newline is skipped,
-			// and '\r' stays in the line.
+			// Lines are split on '\n' and '\r' stays in the line; text after the last newline is the
+			// last line.
 			int newLinePos = ta.text.IndexOf ('\n', startPos);
-			if (newLinePos == -1)
+			if (newLinePos == -1) {
+				if (startPos < ta.text.Length)
+					cb (ta.text.Substring (startPos));
 				break;
+			}
 			
 			string line = ta.text.Substring (startPos, newLinePos - startPos);
 

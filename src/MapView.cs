@@ -319,9 +319,9 @@ public class MapView : MonoBehaviour {
 			rt.anchoredPosition = new Vector2(0, 50);
 			rt.DOAnchorPosY(-50, .4f).SetEase(Ease.OutBack).SetDelay(.2f);
 			ballView.StandAnim();
-			// Landing on floor 0 at the end of the drop sets score and block faces as if the
-			// player had hopped there.
-			OnHitFloor(0);
+			// Landing on the ball's floor at the end of the drop sets score and block faces as if
+			// the player had hopped there.
+			OnHitFloor(ballView.floorIndex);
 		});
 	}
 }

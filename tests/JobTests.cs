@@ -151,7 +151,7 @@ public class JobTests : SceneTest {
 			int floor = scene.ball.floorIndex;
 			scene.Click ("Coin");
 			scene.Run (1f);
-			Assert.False (scene.ball.isDead || Shown ("GameOver"));
+			Assert.False (scene.ball.isDead || Shown ("GameOver") || Shown ("Tip"));
 			Assert.Equal (floor, scene.ball.floorIndex);
 			Assert.Equal ('#', scene.FloorChar (floor));
 			Assert.Equal (61 - 20 * i, (int)Saved () ["coins"]);

@@ -137,6 +137,16 @@ public class RuleTests : SceneTest {
 	}
 
 	[Fact]
+	public void ResourceFileGivesEachLineWithTheLastUnterminated() {
+		string path = Path.Combine (AppContext.BaseDirectory, "Resources", "lines.txt");
+		File.WriteAllText (path, "a\r\n\nb");
+		List<string> lines = new List<string> ();
+		GameUtils.ProcessFileByLine ("lines", lines.Add);
+		File.Delete (path);
+		Assert.Equal (new[] { "a\r", "", "b" }, lines);
+	}
+
+	[Fact]
 	public void DelayAndAnimationCallBackAfterTheirTime() {
 		Launch ();
 		int calls = 0;

@@ -21,7 +21,7 @@ public class GameObjectPool<T> where T : Component
 			return comp;
 		}
 		else {
-			GameObject go = GameObject.Instantiate(TemplateComp.gameObject) as GameObject;
+			GameObject go = GameObject.Instantiate(TemplateComp.gameObject);
 			// Drops the "(Clone)" suffix Unity adds so names match the template.
 			go.name = TemplateComp.name;
 			return go.GetComponent<T>();

@@ -78,7 +78,7 @@ public class GameUtils
 
 		// Only ever adds copies; existing children past nCount are hidden, not destroyed.
 		for (int i=parent.childCount; i<nCount; i++) {
-			GameObject go = GameObject.Instantiate(objTamplate) as GameObject;
+			GameObject go = GameObject.Instantiate(objTamplate);
 			go.transform.parent = parent;
 			go.transform.localScale = objTamplate.transform.localScale;
 		}

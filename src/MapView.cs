@@ -193,7 +193,7 @@ public class MapView : MonoBehaviour {
 			block = _freeBlockViews [_freeBlockViews.Count - 1];
 			_freeBlockViews.RemoveAt (_freeBlockViews.Count - 1);
 		} else {
-			GameObject go = UnityEngine.Object.Instantiate (blockTemplate) as GameObject;
+			GameObject go = UnityEngine.Object.Instantiate (blockTemplate);
 			block = go.GetComponent<BlockView> ();
 		}
 		block.gameObject.SetActive (true);
@@ -261,7 +261,7 @@ public class MapView : MonoBehaviour {
 		Vector3 endPos = coinTarget.transform.localPosition;
 		// Each flying coin is a fresh copy parented next to the target, so positions are worked
 		// out in that parent's space and the copy is destroyed when the tween ends.
-		GameObject coinObj = UnityEngine.Object.Instantiate (block.coin.gameObject, parent) as GameObject;
+		GameObject coinObj = UnityEngine.Object.Instantiate (block.coin.gameObject, parent);
 		SoundManager.Instance.playSound ("gain");
 		coinObj.SetActive (false);
 		coinObj.transform.localPosition = startPos;

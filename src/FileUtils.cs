@@ -19,8 +19,7 @@ public class FileUtils :MonoBehaviour
 		try
 		{
 			StreamReader inp_stm = new StreamReader(FileName);
-			string txt;
-			txt = inp_stm.ReadToEnd();
+			string txt = inp_stm.ReadToEnd();
 			inp_stm.Close();
 			return txt;
 		}

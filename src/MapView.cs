@@ -246,7 +246,7 @@ public class MapView : MonoBehaviour {
 
 		Vector3 pos = GameUtils.TransformSpace (Vector3.zero, block.curCoinView.transform, fxRoot.transform);
 		SoundManager.Instance.playSound ("gain");
-		Singleton<ParticleManager>.Instance.PlayEffect ("coin", fxRoot.transform, pos.x, pos.y, 0);
+		ParticleManager.Instance.PlayEffect ("coin", fxRoot.transform, pos.x, pos.y, 0);
 
 		// Coins leave 0.03 s apart; only the last one refreshes the coin label, so the total
 		// appears when the flight ends.
@@ -285,7 +285,7 @@ public class MapView : MonoBehaviour {
 	public void OnPlayerFall() {
 		SoundManager.Instance.stopMusic ();
 		SoundManager.Instance.playSound ("die");
-		Singleton<ParticleManager>.Instance.PlayEffect ("dead", this.transform, 0, -50, 0);
+		ParticleManager.Instance.PlayEffect ("dead", this.transform, 0, -50, 0);
 
 		for (int i = 0; i < _blockViews.Count; i ++) {
 			BlockView blockView = _blockViews [i];

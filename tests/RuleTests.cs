@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The rules the jobs rest on: map, panel, saved data, JSON, files, helpers and the pool.</summary>
+/// <summary>The rules the game rests on: map, panel, saved data, JSON, files, helpers and the pool.</summary>
 public class RuleTests : SceneTest {
 	[Fact]
 	public void MapFloorsKeepTheirRules() {

@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test a job of the guide, through the start's own scene.</summary>
-public class JobTests : SceneTest {
+/// <summary>One test for each thing the game does, through the start's own scene.</summary>
+public class GameTests : SceneTest {
 	[Fact]
 	public void LaunchShowsTitleWithSavedDataAndMap() {
 		Save ("{\"best\":7,\"coins\":3}");
